@@ -50,11 +50,11 @@ namespace UnityEngine
             held = true;
         }
 
-        // Host: the button is let go, for the next frame.
+        // Host: the held button is let go, for the next frame.
         public static void Release()
         {
+            released = held;
             held = false;
-            released = true;
         }
 
         // Host: the key is let go, for the next frame.
