@@ -59,7 +59,7 @@ public static class Game
             controller.allAvailableEnemies = enemies;
             controller.bodyGo = Make("Body", 0, 0, 0, enemy.transform);
             Paint(controller.bodyGo, "Enemy");
-            controller.lifeCounterGo = Label("LifeCounter", 0, 0, enemy.transform, "");
+            controller.lifeCounterGo = Label("LifeCounter", 0, 0, enemy.transform);
             enemy.AddComponent<Rigidbody>();
             Box(enemy);
             enemy.AddComponent<AudioSource>();
@@ -103,12 +103,12 @@ public static class Game
         var labels = gameController.transform;
         gameController.startGameLabel = Label("StartGameLabel", 0, -1, labels, "Tap to start");
         gameController.gameLogo = Label("GameLogo", 0, 3, labels, "SHOOTER");
-        gameController.playerCoinsUI = Label("PlayerCoins", 2.5f, 4.6f, labels, "");
-        gameController.debugPlayerBulletLevel = Label("DebugPlayerBulletLevel", -1.5f, 4.6f, labels, "");
-        gameController.debugPlayerBulletType = Label("DebugPlayerBulletType", -1.5f, 4.3f, labels, "");
-        gameController.debugPetBulletLevel = Label("DebugPetBulletLevel", -1.5f, 4, labels, "");
-        gameController.debugPetBulletType = Label("DebugPetBulletType", -1.5f, 3.7f, labels, "");
-        gameController.debugGameTimer = Label("Timer", -1.5f, 3.4f, labels, "");
+        gameController.playerCoinsUI = Label("PlayerCoins", 2.5f, 4.6f, labels);
+        gameController.debugPlayerBulletLevel = Label("DebugPlayerBulletLevel", -1.5f, 4.6f, labels);
+        gameController.debugPlayerBulletType = Label("DebugPlayerBulletType", -1.5f, 4.3f, labels);
+        gameController.debugPetBulletLevel = Label("DebugPetBulletLevel", -1.5f, 4, labels);
+        gameController.debugPetBulletType = Label("DebugPetBulletType", -1.5f, 3.7f, labels);
+        gameController.debugGameTimer = Label("Timer", -1.5f, 3.4f, labels);
         var reloadButton = gameController.reloadButton = Label("ReloadButton", 0, 0, labels, "Reload");
         reloadButton.transform.localScale = new Vector3(2, 1, 0.1f);
         Box(reloadButton);
@@ -125,13 +125,13 @@ public static class Game
         shop.tapSfx = new AudioClip { name = "Tap" };
         shop.notEnoughCoinSfx = new AudioClip { name = "NotEnoughCoins" };
         shop.availableUpgradeCircleImages = Enumerable.Range(0, 6).Select(level => new Material { name = "Level" + level }).ToArray();
-        shop.availableCoinsUI = Label("AvailableCoins", 0, 2.5f, items, "");
+        shop.availableCoinsUI = Label("AvailableCoins", 0, 2.5f, items);
         shop.playerBulletCircle = Circle("PlayerBulletCircleUpgradeButton", -1.5f, items);
-        shop.playerBulletTypeInt = Label("PlayerBulletType", -1.5f, 1, items, "");
-        shop.PlayerBulletUpgradeCost = Label("PlayerBulletUpgradeCost", -1.5f, 0, items, "");
+        shop.playerBulletTypeInt = Label("PlayerBulletType", -1.5f, 1, items);
+        shop.PlayerBulletUpgradeCost = Label("PlayerBulletUpgradeCost", -1.5f, 0, items);
         shop.playerPetCircle = Circle("PlayerPetCircleUpgradeButton", 1.5f, items);
-        shop.playerPetTypeInt = Label("PlayerPetType", 1.5f, 1, items, "");
-        shop.PlayerPetUpgradeCost = Label("PlayerPetUpgradeCost", 1.5f, 0, items, "");
+        shop.playerPetTypeInt = Label("PlayerPetType", 1.5f, 1, items);
+        shop.PlayerPetUpgradeCost = Label("PlayerPetUpgradeCost", 1.5f, 0, items);
     }
 
     // An object at world x, y, z, under the parent, with a tag and a scale.
@@ -144,7 +144,7 @@ public static class Game
         return made;
     }
 
-    static GameObject Label(string name, float x, float y, Transform parent, string text)
+    static GameObject Label(string name, float x, float y, Transform parent, string text = "")
     {
         var label = Make(name, x, y, -1, parent);
         label.AddComponent<TextMesh>().text = text;

@@ -9,7 +9,6 @@ while ((line = Console.ReadLine()) != null)
 {
     var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     float x = 0, y = 0;
-    KeyCode key = default;
     if (words.Length == 3 && words[0] == "down" && float.TryParse(words[1], CultureInfo.InvariantCulture, out x) && float.TryParse(words[2], CultureInfo.InvariantCulture, out y))
     {
         Input.Press(x, y);
@@ -20,7 +19,7 @@ while ((line = Console.ReadLine()) != null)
         Input.Release();
         Engine.Frame();
     }
-    else if (words.Length == 2 && words[0] == "key" && Enum.TryParse(words[1], out key) && Enum.IsDefined(key))
+    else if (words.Length == 2 && words[0] == "key" && Enum.TryParse(words[1], out KeyCode key) && Enum.IsDefined(key))
     {
         Input.ReleaseKey(key);
         Engine.Frame();
@@ -37,10 +36,9 @@ while ((line = Console.ReadLine()) != null)
             var text = shown.GetComponent<TextMesh>();
             var renderer = shown.GetComponent<Renderer>();
             var at = shown.transform.position;
-            if (text is not null)
-                Console.WriteLine(FormattableString.Invariant($"{shown.name} ({at.x:0.0}, {at.y:0.0}) {text.text}"));
-            else if (renderer is not null && renderer.enabled)
-                Console.WriteLine(FormattableString.Invariant($"{shown.name} ({at.x:0.0}, {at.y:0.0}) [{renderer.material?.name}]"));
+            var looks = text is not null ? text.text : renderer is not null && renderer.enabled ? $"[{renderer.material?.name}]" : null;
+            if (looks is not null)
+                Console.WriteLine(FormattableString.Invariant($"{shown.name} ({at.x:0.0}, {at.y:0.0}) {looks}"));
         }
     }
     else
