@@ -47,7 +47,7 @@ public class GameTests : IDisposable
 
     static void Tap(float x, float y)
     {
-        Hold(x, y, 0);
+        Input.Press(x, y);
         Engine.Frame();
         Input.Release();
         Engine.Frame();

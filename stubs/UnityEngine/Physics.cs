@@ -65,7 +65,7 @@ namespace UnityEngine
         {
             hitInfo = default;
             float nearest = float.MaxValue;
-            foreach (var collider in Engine.Live<Collider>().Where(c => c.enabled))
+            foreach (var collider in Engine.Live<Collider>().Where(c => c.counted))
             {
                 Vector3 position = collider.transform.position, size = collider.transform.localScale;
                 float distance = position.z - Math.Abs(size.z) / 2 - ray.origin.z;
