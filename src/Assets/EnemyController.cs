@@ -56,10 +56,10 @@ public class EnemyController : MonoBehaviour
         rotateBody();
         lifeCounterGo.GetComponent<TextMesh>().text = mainHealth.ToString();
         if (mainHealth <= 0) {
-            GameObject myCoin = Instantiate(coin, transform.position, Quaternion.Euler(0, 0 , 0)) as GameObject;
+            GameObject myCoin = Instantiate(coin, transform.position, Quaternion.Euler(0, 0 , 0));
             myCoin.name = "Coin";
 
-            GameObject myExplosion = Instantiate(explosion, transform.position, Quaternion.Euler(90, 90, 0)) as GameObject;
+            GameObject myExplosion = Instantiate(explosion, transform.position, Quaternion.Euler(90, 90, 0));
             myExplosion.name = "Explosion";
 
             if (enemyType != 0) {
@@ -73,8 +73,8 @@ public class EnemyController : MonoBehaviour
 
     private void createTwoMinions()
     {
-        GameObject minionOne = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.Euler(0, 0 , 0)) as GameObject;
-        GameObject minionTwo = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.Euler(0, 0 , 0)) as GameObject;
+        GameObject minionOne = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.Euler(0, 0 , 0));
+        GameObject minionTwo = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.Euler(0, 0 , 0));
         minionOne.name = minionTwo.name = "Enemy";
 
         int minionHealth = (2 + PlayerController.playerBulletLevel) * (1 + PlayerController.playerBulletType) + (1 + PlayerController.playerPetLevel) * (1 + PlayerController.playerPetType);

@@ -86,7 +86,7 @@ public class PetController : MonoBehaviour
         
         if(canShoot) {
             canShoot = false;
-            GameObject myBullet = Instantiate(bullet[PlayerController.playerPetType], shootPosition.transform.position, transform.rotation) as GameObject;
+            GameObject myBullet = Instantiate(bullet[PlayerController.playerPetType], shootPosition.transform.position, transform.rotation);
             myBullet.name = "Bullet-Pet";
             myBullet.GetComponent<BulletHolder>().ownerID = 1;
             myBullet.GetComponent<BulletHolder>().startingRotationZ = 360 - swingAngle;

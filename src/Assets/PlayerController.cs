@@ -118,7 +118,7 @@ public class PlayerController : MonoBehaviour
         
         if(canShoot) {
             canShoot = false;
-            GameObject myBullet = Instantiate(bullet[playerBulletType], shootPosition.transform.position, Quaternion.Euler(0, 0, 0)) as GameObject;
+            GameObject myBullet = Instantiate(bullet[playerBulletType], shootPosition.transform.position, Quaternion.Euler(0, 0, 0));
             myBullet.name = "Bullet-Player";
             myBullet.GetComponent<BulletHolder>().ownerID = 0;
             playOneshotSfx(shootSfx);
@@ -187,7 +187,7 @@ public class PlayerController : MonoBehaviour
             print("Game Over");
             playOneshotSfx(deathSfx);
             
-            GameObject myExplosion = Instantiate(explosion, transform.position, Quaternion.Euler(90, 90, 0)) as GameObject;
+            GameObject myExplosion = Instantiate(explosion, transform.position, Quaternion.Euler(90, 90, 0));
             myExplosion.name = "Explosion";
 
             GameController.gameIsOver = true;
