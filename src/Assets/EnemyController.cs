@@ -56,7 +56,7 @@ public class EnemyController : MonoBehaviour
         rotateBody();
         lifeCounterGo.GetComponent<TextMesh>().text = mainHealth.ToString();
         if (mainHealth <= 0) {
-            GameObject myCoin = Instantiate(coin, transform.position, Quaternion.Euler(0, 0 , 0));
+            GameObject myCoin = Instantiate(coin, transform.position, Quaternion.identity);
             myCoin.name = "Coin";
 
             GameObject myExplosion = Instantiate(explosion, transform.position, Quaternion.Euler(90, 90, 0));
@@ -73,8 +73,8 @@ public class EnemyController : MonoBehaviour
 
     private void createTwoMinions()
     {
-        GameObject minionOne = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.Euler(0, 0 , 0));
-        GameObject minionTwo = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.Euler(0, 0 , 0));
+        GameObject minionOne = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.identity);
+        GameObject minionTwo = Instantiate(allAvailableEnemies[enemyType-1], transform.position, Quaternion.identity);
         minionOne.name = minionTwo.name = "Enemy";
 
         int minionHealth = (2 + PlayerController.playerBulletLevel) * (1 + PlayerController.playerBulletType) + (1 + PlayerController.playerPetLevel) * (1 + PlayerController.playerPetType);
@@ -106,11 +106,11 @@ public class EnemyController : MonoBehaviour
     {
         if(col.gameObject.tag == "Border-Right")
         {
-            GetComponent<Rigidbody>().AddForce(new Vector3(-1, 0, 0), ForceMode.Impulse);
+            GetComponent<Rigidbody>().AddForce(Vector3.left, ForceMode.Impulse);
         }
         if(col.gameObject.tag == "Border-Left")
         {
-            GetComponent<Rigidbody>().AddForce(new Vector3(1, 0, 0), ForceMode.Impulse);
+            GetComponent<Rigidbody>().AddForce(Vector3.right, ForceMode.Impulse);
         }
         if(col.gameObject.tag == "Border-Bottom")
         {

@@ -57,7 +57,7 @@ public class EnemySpawnerController : MonoBehaviour
                 enemyIndexToSpawn = 0;
             }
 
-            GameObject myEnemy = Instantiate(availableEnemyObjects[enemyIndexToSpawn], new Vector3(Random.Range(-2.5f, 2f), 7, 0), Quaternion.Euler(0, 0, 0));
+            GameObject myEnemy = Instantiate(availableEnemyObjects[enemyIndexToSpawn], new Vector3(Random.Range(-2.5f, 2f), 7, 0), Quaternion.identity);
             myEnemy.name = "Enemy";
 
             int enemyHealth = (2 + PlayerController.playerBulletLevel) * (1 + PlayerController.playerBulletType) + (1 + PlayerController.playerPetLevel) * (1 + PlayerController.playerPetType);

@@ -21,7 +21,7 @@ public class PlayerController : MonoBehaviour
     private float xVelocity;
     private float fingerOffset = 0;
     private float followSpeedDelay = 0;
-    private Vector3 screenToWorldVector = new Vector3(0, 0, 0);
+    private Vector3 screenToWorldVector = Vector3.zero;
 
     public AudioClip coinSfx;
     public AudioClip shootSfx;
@@ -32,7 +32,7 @@ public class PlayerController : MonoBehaviour
     private void Awake()
     {
         Time.timeScale = 1f;
-        screenToWorldVector = new Vector3(0, 0, 0);
+        screenToWorldVector = Vector3.zero;
         canShoot = true;
         baseShootIntervals = 0.3f;
         shootIntervalUpgrade = 0;
@@ -118,7 +118,7 @@ public class PlayerController : MonoBehaviour
         
         if(canShoot) {
             canShoot = false;
-            GameObject myBullet = Instantiate(bullet[playerBulletType], shootPosition.transform.position, Quaternion.Euler(0, 0, 0));
+            GameObject myBullet = Instantiate(bullet[playerBulletType], shootPosition.transform.position, Quaternion.identity);
             myBullet.name = "Bullet-Player";
             myBullet.GetComponent<BulletHolder>().ownerID = 0;
             playOneshotSfx(shootSfx);

@@ -15,7 +15,10 @@ namespace UnityEngine
             this.z = z;
         }
 
+        public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 up => new Vector3(0, 1, 0);
+        public static Vector3 left => new Vector3(-1, 0, 0);
+        public static Vector3 right => new Vector3(1, 0, 0);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
         internal float this[int axis]
