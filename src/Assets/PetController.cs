@@ -62,15 +62,15 @@ public class PetController : MonoBehaviour
 
         destination = player.transform.position;
         
-        float displacementY = 0;
+        float displacementX = 0;
 
         if(destination.x >= 2f) {
-            displacementY = -1f;
+            displacementX = -1f;
         } else {
-            displacementY = 1f;
+            displacementX = 1f;
         }
         
-        float currentPositionX = Mathf.SmoothDamp(transform.position.x, destination.x + displacementY, ref xVelocity, followSpeedDelay);
+        float currentPositionX = Mathf.SmoothDamp(transform.position.x, destination.x + displacementX, ref xVelocity, followSpeedDelay);
         transform.position = new Vector3(currentPositionX, transform.position.y, transform.position.z);
     }
 
