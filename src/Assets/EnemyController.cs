@@ -84,11 +84,11 @@ public class EnemyController : MonoBehaviour
 
 
 
-        Vector3 minTotalForce = new Vector3(deathForceX, deathForceY, 0);
-        Vector3 minTotalForceReversed = new Vector3(-deathForceX, deathForceY, 0);
+        Vector3 minionForce = new Vector3(deathForceX, deathForceY, 0);
+        Vector3 minionForceReversed = new Vector3(-deathForceX, deathForceY, 0);
         
-        minionOne.GetComponent<Rigidbody>().AddForce(minTotalForce, ForceMode.Impulse);
-        minionTwo.GetComponent<Rigidbody>().AddForce(minTotalForceReversed, ForceMode.Impulse);
+        minionOne.GetComponent<Rigidbody>().AddForce(minionForce, ForceMode.Impulse);
+        minionTwo.GetComponent<Rigidbody>().AddForce(minionForceReversed, ForceMode.Impulse);
     }
 
     public void loseHealth(int amount)
