@@ -84,7 +84,7 @@ public class UpgradeController : MonoBehaviour {
             {
                 case "PlayerBulletCircleUpgradeButton":
                     canTap = false;
-                    StartCoroutine(reactiveTap());
+                    StartCoroutine(reactivateTap());
                     StartCoroutine(animateButton(objectHit));
                     if (PlayerController.totalCoins >= playerBulletUpgradePrice) {
                         PlayerController.totalCoins = PlayerController.totalCoins - playerBulletUpgradePrice;
@@ -100,7 +100,7 @@ public class UpgradeController : MonoBehaviour {
 
                 case "PlayerPetCircleUpgradeButton":
                     canTap = false;
-                    StartCoroutine(reactiveTap());
+                    StartCoroutine(reactivateTap());
                     StartCoroutine(animateButton(objectHit));
                     if (PlayerController.totalCoins >= playerPetUpgradePrice) {
                         PlayerController.totalCoins = PlayerController.totalCoins - playerPetUpgradePrice;
@@ -155,7 +155,7 @@ public class UpgradeController : MonoBehaviour {
         }
     }
 
-    IEnumerator reactiveTap()
+    IEnumerator reactivateTap()
     {
         yield return new WaitForSeconds(1);
         canTap = true;
